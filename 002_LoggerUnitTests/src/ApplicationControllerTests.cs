@@ -1,0 +1,51 @@
+using System;
+using System.Reflection;
+using Logger.Common;
+using Logger.Controller;
+using Logger.Controller.ApplicationControllers;
+using NUnit.Framework;
+
+namespace Logger.UnitTests
+{
+	[TestFixture] public class ApplicationControllerTests
+	{
+		/// <summary>
+		/// A Deny Regex filter whose pattern holds a bar keeps both Generic methods out; every
+		/// other method still logs.
+		/// </summary>
+		[Test] public void FiltersReachTheProfiler()
+		{
+			Filter filter = new Filter(@"\.Generic(List|Dictionary)$", FilterOnType.Name, FilterMatchType.Regex, FilterInclusionType.Deny);
+			ControllerManager manager = new ControllerManager();
+			manager.CurrentController = new WindowsApplicationController(Assembly.GetAssembly(typeof(TestApplication.Program)).Location, "", new Filter[] { filter }, null);
+			manager.Start();
+
+			// The opening "<data>" and 44 entries: the 48 of CheckResults less two for each method.
+			DateTime time = DateTime.Now;
+			while(manager.CurrentResult.GetRecentResults().Length < 45 && (DateTime.Now-time).TotalSeconds < 4)
+				System.Threading.Thread.Sleep(10);
+			manager.Stop();
+
+			string results = string.Join("\n", manager.CurrentResult.GetRecentResults());
+			Assert.AreEqual(46, manager.CurrentResult.GetRecentResults().Length, results);
+			Assert.AreEqual(false, results.Contains("Program.GenericList("));
+			Assert.AreEqual(false, results.Contains("Program.GenericDictionary("));
+			Assert.AreEqual(true, results.Contains("Program.GenericReturn&lt;T0, T1&gt;(T0) T1 [static]</sig><typ>RET"));
+		}
+
+		[Test] public void StartAMissingProgram()
+		{
+			ControllerManager manager = new ControllerManager();
+			manager.CurrentController = new WindowsApplicationController("missing.exe", "", null, null);
+			try
+			{
+				manager.Start();
+				Assert.Fail("Started a missing program.");
+			}
+			catch(LoggerException)
+			{
+			}
+			Assert.AreEqual("Logging Stopped.", manager.CurrentState.Message);
+		}
+	}
+}
