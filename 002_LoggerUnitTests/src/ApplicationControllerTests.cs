@@ -33,17 +33,27 @@ namespace Logger.UnitTests
 			Assert.AreEqual(true, results.Contains("Program.GenericReturn&lt;T0, T1&gt;(T0) T1 [static]</sig><typ>RET"));
 		}
 
-		[Test] public void StartAMissingProgram()
+		/// <summary>
+		/// A program or service that is not there fails the start and leaves the manager stopped.
+		/// </summary>
+		[Test] public void StartAMissingTarget()
+		{
+			StartAndFail(new WindowsApplicationController("missing.exe", "", null, null), "missing.exe");
+			StartAndFail(new WindowsServiceController("LoggerMissingService", null, null), "LoggerMissingService");
+		}
+
+		private void StartAndFail(ControllerBase controller, string name)
 		{
 			ControllerManager manager = new ControllerManager();
-			manager.CurrentController = new WindowsApplicationController("missing.exe", "", null, null);
+			manager.CurrentController = controller;
 			try
 			{
 				manager.Start();
-				Assert.Fail("Started a missing program.");
+				Assert.Fail("Started " + name);
 			}
-			catch(LoggerException)
+			catch(LoggerException e)
 			{
+				Assert.AreEqual(true, e.Message.Contains(name), e.Message);
 			}
 			Assert.AreEqual("Logging Stopped.", manager.CurrentState.Message);
 		}
