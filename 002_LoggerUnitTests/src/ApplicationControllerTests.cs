@@ -10,25 +10,28 @@ namespace Logger.UnitTests
 	[TestFixture] public class ApplicationControllerTests
 	{
 		/// <summary>
-		/// A Deny Regex filter whose pattern holds a bar keeps both Generic methods out; every
-		/// other method still logs.
+		/// The first filter that matches decides: the Allow filter keeps GenericList in, and the
+		/// Deny Regex filter, whose pattern holds a bar, keeps GenericDictionary out. Every other
+		/// method still logs.
 		/// </summary>
 		[Test] public void FiltersReachTheProfiler()
 		{
-			Filter filter = new Filter(@"\.Generic(List|Dictionary)$", FilterOnType.Name, FilterMatchType.Regex, FilterInclusionType.Deny);
+			Filter[] filters = new Filter[] {
+				new Filter("TestApplication.Program.GenericList", FilterOnType.Name, FilterMatchType.ExactMatch, FilterInclusionType.Allow),
+				new Filter(@"\.Generic(List|Dictionary)$", FilterOnType.Name, FilterMatchType.Regex, FilterInclusionType.Deny) };
 			ControllerManager manager = new ControllerManager();
-			manager.CurrentController = new WindowsApplicationController(Assembly.GetAssembly(typeof(TestApplication.Program)).Location, "", new Filter[] { filter }, null);
+			manager.CurrentController = new WindowsApplicationController(Assembly.GetAssembly(typeof(TestApplication.Program)).Location, "", filters, null);
 			manager.Start();
 
-			// The opening "<data>" and 44 entries: the 48 of CheckResults less two for each method.
+			// The opening "<data>" and 46 entries: the 48 of CheckResults less GenericDictionary's two.
 			DateTime time = DateTime.Now;
-			while(manager.CurrentResult.GetRecentResults().Length < 45 && (DateTime.Now-time).TotalSeconds < 4)
+			while(manager.CurrentResult.GetRecentResults().Length < 47 && (DateTime.Now-time).TotalSeconds < 4)
 				System.Threading.Thread.Sleep(10);
 			manager.Stop();
 
 			string results = string.Join("\n", manager.CurrentResult.GetRecentResults());
-			Assert.AreEqual(46, manager.CurrentResult.GetRecentResults().Length, results);
-			Assert.AreEqual(false, results.Contains("Program.GenericList("));
+			Assert.AreEqual(48, manager.CurrentResult.GetRecentResults().Length, results);
+			Assert.AreEqual(true, results.Contains("Program.GenericList("));
 			Assert.AreEqual(false, results.Contains("Program.GenericDictionary("));
 			Assert.AreEqual(true, results.Contains("Program.GenericReturn&lt;T0, T1&gt;(T0) T1 [static]</sig><typ>RET"));
 		}
