@@ -19,7 +19,14 @@ namespace Logger.Core {
     internal LogQueue() {
       this.thread = new Thread( new ThreadStart( Run ) );
       this.thread.Priority = ThreadPriority.BelowNormal;
+      this.thread.IsBackground = true;
       this.thread.Start();
+      // A background thread lets the program end; at its end the worker sends what is left first.
+      AppDomain.CurrentDomain.ProcessExit += delegate( Object sender, EventArgs e ) {
+        this.stopping = true;
+        this.waitHandle.Set();
+        this.thread.Join();
+      };
     }
     
     /// <summary>
@@ -27,6 +34,7 @@ namespace Logger.Core {
     /// </summary>
     ~LogQueue() {
       this.stopping = true;
+      this.waitHandle.Set();
       this.thread.Join();
       this.waitHandle.Close();
     }
@@ -63,6 +71,11 @@ namespace Logger.Core {
         
         // Sent asynchronously, so batches may reach the profiler out of order.
         logMessage.BeginInvoke( toLog.ToString(), null, null );
+      }
+      lock(locker) {
+        // Sends, once, what was added since the last pass.
+        if( results.Length > 0 )
+          logMessage.BeginInvoke( results.ToString(), null, null );
       }
     }
   }

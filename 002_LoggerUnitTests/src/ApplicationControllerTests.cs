@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Reflection;
 using Logger.Common;
 using Logger.Controller;
@@ -27,6 +28,9 @@ namespace Logger.UnitTests
 			DateTime time = DateTime.Now;
 			while(manager.CurrentResult.GetRecentResults().Length < 47 && (DateTime.Now-time).TotalSeconds < 4)
 				System.Threading.Thread.Sleep(10);
+			// The program ends by itself once its lines are sent.
+			Process process = (Process)typeof(WindowsApplicationController).GetField("process", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager.CurrentController);
+			Assert.AreEqual(true, process.WaitForExit(4000), "The program did not end.");
 			manager.Stop();
 
 			string results = string.Join("\n", manager.CurrentResult.GetRecentResults());

@@ -48,7 +48,7 @@ namespace Logger.Profiler {
       try {
         entryPoint.Invoke( null, entryPoint.GetParameters().Length == 0 ? null : new Object[] { programArgs } );
       } catch( TargetInvocationException e ) {
-        // LoggerCore's queue keeps the process up to deliver what was logged, until Stop.
+        // LoggerCore's queue sends what was logged before the process ends.
         Console.Error.WriteLine( e.InnerException );
         return 1;
       }
