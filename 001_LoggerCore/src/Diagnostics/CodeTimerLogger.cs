@@ -11,6 +11,8 @@ namespace Logger.Core.Diagnostics {
     
     internal CodeTimerLogger() {
       this.writer = new StreamWriter( fileName, false, Encoding.UTF8 );
+      // The stream is left to this finalizer, so it cannot be closed before the results are written.
+      GC.SuppressFinalize( this.writer.BaseStream );
     }
     ~CodeTimerLogger() {
       this.WriteResults();
